@@ -37,9 +37,9 @@ namespace KGnMarcoBD.Tests
             Assert.Equal("Usuario y clave son obligatorios", error);
         }
 
-        private static object Leer(KGnMarco pMarco, string pProveedor, int pCuantos, out int pRecsOut)
+        private static object Leer(KGnMarco pMarco, string pProveedor, int pCuantos, out int pRecsOut, params object[] pParametros)
         {
-            object parametros = DBNull.Value, owner = null;
+            object parametros = pParametros.Length > 0 ? pParametros : (object)DBNull.Value, owner = null;
             object res = pMarco.AS_GetRecords(pProveedor, pCuantos, out pRecsOut, 0, null, ref parametros, ref owner);
             Assert.Equal("", parametros);
             return res;
@@ -57,7 +57,7 @@ namespace KGnMarcoBD.Tests
         {
             KGnMarco marco = Conectar(); int cuantos;
             Guardar(marco, "EMPLEADOS", "uno", "dos", "tres");
-            Assert.Equal("uno\ndos", Leer(marco, "EMPLEADOS", 2, out cuantos));
+            Assert.Equal("uno\ndos", Leer(marco, "EMPLEADOS", 2, out cuantos, "p"));
             Assert.Equal(2, cuantos);
             COMException ex = Assert.Throws<COMException>(() => Leer(marco, "VACIO", -1, out cuantos));
             Assert.Equal("El proveedor VACIO no tiene registros", ex.Message);
