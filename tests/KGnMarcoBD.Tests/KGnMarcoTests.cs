@@ -1,4 +1,4 @@
-using System; using System.Net; using System.Net.Sockets; using System.Runtime.InteropServices; using System.ServiceModel; using System.Threading; using KGnMarcoBD; using KGnMarcoWCF; using Xunit;
+using System; using System.Net; using System.Net.Sockets; using System.Runtime.InteropServices; using System.Threading; using KGnMarcoBD; using KGnMarcoWCF; using Xunit;
 
 namespace KGnMarcoBD.Tests
 {
