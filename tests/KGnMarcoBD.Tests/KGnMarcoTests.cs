@@ -124,13 +124,17 @@ namespace KGnMarcoBD.Tests
         [Fact]
         public void Inactividad_VuelveAIniciarSesion()
         {
-            KGnMarco registros = Conectar(), sql = Conectar(), fecha = Conectar(), rechazado = Conectar("");
+            KGnMarco registros = Conectar();
+            Guardar(registros, "INACTIVO", "fila");
+            KGnMarco cambios = Conectar(), sql = Conectar(), fecha = Conectar(), rechazado = Conectar("");
             object owner = null, parametros = DBNull.Value, datos; int errores, cuantos; string error;
-            registros.AS_ApplyUpdates("INACTIVO", "fila", 0, out errores, ref owner);
             Thread.Sleep(3000);
+            COMException ex = Assert.Throws<COMException>(() => cambios.AS_ApplyUpdates("INACTIVO", "otra", 0, out errores, ref owner));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
             Assert.Equal("fila", registros.AS_GetRecords("INACTIVO", -1, out cuantos, 0, "", ref parametros, ref owner));
+            Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "select 1" }, out datos, out error));
             Assert.Equal(0, sql.EjecutarSQL(new object[] { "select 1" }, out datos, out error));
-            COMException ex = Assert.Throws<COMException>(() => fecha.BuscarFechaServidor());
+            ex = Assert.Throws<COMException>(() => fecha.BuscarFechaServidor());
             Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
             ex = Assert.Throws<COMException>(() => rechazado.AS_GetRecords("INACTIVO", -1, out cuantos, 0, "", ref parametros, ref owner));
             Assert.Equal("Usuario y clave son obligatorios", ex.Message);

@@ -58,13 +58,10 @@ namespace KGnMarcoBD
                     return DBNull.Value;
                 return res;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                object res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (res == null)
-                    return DBNull.Value;
-                return res;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -463,13 +460,10 @@ namespace KGnMarcoBD
                 pDataOUT = _pDataOUT;
                 return retorno;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
                 InicializaServer();
-                object[] _pDataIN = (System.Object[])pDataIN; object[] _pDataOUT;
-                int retorno = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
-                pDataOUT = _pDataOUT;
-                return retorno;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
