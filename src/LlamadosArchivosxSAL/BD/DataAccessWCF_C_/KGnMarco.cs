@@ -6,7 +6,7 @@ namespace KGnMarcoBD
     [ComVisible(true)]
     public interface IKGnMarco
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStServidor, String pStPuerto);
 		int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor(); void ActualizarSalidas(string pStCodProg);
@@ -22,7 +22,7 @@ namespace KGnMarcoBD
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private ServiceReference.IKGnMarcoWCF com;
         private Object g_data_in, g_data_out;
-        private string g_Txterror, g_valueA, g_valueB;
+        private string g_Txterror, g_servidor, g_puerto;
 
         public KGnMarco()
         {
@@ -31,7 +31,7 @@ namespace KGnMarcoBD
         #region Midas
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             int rs = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
 			if (rs == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -495,10 +495,10 @@ namespace KGnMarcoBD
         }
         #endregion
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String pStServidor, String pStPuerto)
         {
-            g_valueA = valueA; g_valueB = valueB;
-            com = new ServiceWrapper<ServiceReference.IKGnMarcoWCF>(valueA, valueB).Channel;
+            g_servidor = pStServidor; g_puerto = pStPuerto;
+            com = new ServiceWrapper<ServiceReference.IKGnMarcoWCF>(pStServidor, pStPuerto).Channel;
         }
     }
 }

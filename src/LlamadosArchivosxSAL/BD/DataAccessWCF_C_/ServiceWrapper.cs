@@ -6,11 +6,11 @@ namespace KactusDiscovery
     {
         public T Channel;
 
-        public ServiceWrapper(String valueA, String valueB)
+        public ServiceWrapper(String servidor, String puerto)
         {
             String servicio = typeof(T).Name.Substring(1);
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            Channel = new ChannelFactory<T>(binding, new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + servicio)).CreateChannel();
+            Channel = new ChannelFactory<T>(binding, new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + servicio)).CreateChannel();
         }
     }
 }
