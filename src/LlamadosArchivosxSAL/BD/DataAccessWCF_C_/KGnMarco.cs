@@ -125,7 +125,7 @@ namespace KGnMarcoBD
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, _p as Object[]);
+                return com.AS_DataRequest(ProviderName, _p);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -134,7 +134,7 @@ namespace KGnMarcoBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, _p as Object[]);
+                return com.AS_DataRequest(ProviderName, _p);
             }
             catch (System.TimeoutException ex)
             {
@@ -482,7 +482,7 @@ namespace KGnMarcoBD
         {
             if (com != null)
             {
-                if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted == true)
+                if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
                 {
                     ((System.ServiceModel.IClientChannel)com).Abort();
                 }
