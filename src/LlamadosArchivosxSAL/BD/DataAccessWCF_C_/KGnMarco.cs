@@ -253,8 +253,8 @@ namespace KGnMarcoBD
             try
             {
                 g_data_in = p_data_in;
-				System.Object[] pDataIN = (System.Object[])p_data_in; System.Object[] pDataOUT;
-				int retorno = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+				System.Object[] pDataOUT;
+				int retorno = com.ProgramLogin((System.Object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return retorno;
             }
@@ -365,9 +365,8 @@ namespace KGnMarcoBD
         {
             try
             {
-                System.Object[] _pArrPrograma = (System.Object[])pArrPrograma;
                 object[] pDataOUTx;
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUTx);
+                com.BuscarPathProgramaArreglo((System.Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUTx);
                 pDataOUT = pDataOUTx;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -392,9 +391,7 @@ namespace KGnMarcoBD
         {
             try
             {
-                System.Object[] _pDataIN = (System.Object[])pDataIN;
-                int retorno = com.GenerarRMT(_pDataIN);
-                return retorno;
+                return com.GenerarRMT((System.Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -418,8 +415,7 @@ namespace KGnMarcoBD
         {
             try
             {
-                object[] _pDataIN = (System.Object[])pDataIN;
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((System.Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -443,8 +439,8 @@ namespace KGnMarcoBD
         {
             try
             {
-                object[] _pDataIN = (System.Object[])pDataIN; object[] _pDataOUT;
-                int retorno = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                object[] _pDataOUT;
+                int retorno = com.EjecutarSQL((System.Object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return retorno;
             }
@@ -455,8 +451,8 @@ namespace KGnMarcoBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] _pDataIN = (System.Object[])pDataIN; object[] _pDataOUT;
-                int retorno = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
+                object[] _pDataOUT;
+                int retorno = com.EjecutarSQL((System.Object[])pDataIN, out _pDataOUT, out pStError);
                 pDataOUT = _pDataOUT;
                 return retorno;
             }
